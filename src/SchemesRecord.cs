@@ -62,8 +62,8 @@ public partial class Storage : MonoBehaviour
     {
         return instance;
     }
-    string aesKey = "YOUR_AES_KEY_HEX";
-    string aesIV = "YOUR_AES_IV_HEX";
+    string aesKey = "EFE24AD4149FD2EC6EF0FBD977B430814B5904E214DB838E4C2C96EF2DC6B228";
+    string aesIV = "D0B795F64FDC6DF3A67F7DA64ACF3C22";
     private string SchmesPath(string suffix = "")
     {
         // The scheme files sit under Application.dataPath as schemes.dat, schemes-key.dat and

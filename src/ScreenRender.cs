@@ -319,6 +319,8 @@ public class ScreenRender : MonoBehaviour
             // Pressing generate while a thread is running cancels it instead of starting another.
             stat.run = false;
             GeneratorThread.Join();
+            // Dropped, so that Update does not take the ended thread for a finished search.
+            GeneratorThread = null;
             bGenerateTxt.text = "Canceled";
             return;
         }
