@@ -22,5 +22,6 @@ public static class Program
             Console.WriteLine($"> {line}");
             Console.Write(Scene.Show());
         }
+        Engine.Reset();
     }
 }

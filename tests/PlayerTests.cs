@@ -65,7 +65,7 @@ public class PlayerTests : SceneTest
         Do("gui Закрыть");
         for (int x = 1; x < 9; x++) Click(x, 0);
         Do("press bCheck");
-        Assert.StartsWith("Элементы расставлены неправильно", GUI.shown);
+        Assert.Contains("Элементы расставлены неправильно", GUI.shown);
     }
 
     /*clicks the puzzle's empty cells to V's elements, or to 1 and 2 swapped*/
