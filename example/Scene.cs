@@ -143,7 +143,8 @@ public static class Scene
     public static string Show()
     {
         var sb = new StringBuilder();
-        for (int y = 0; y < 9 && GameObject.Find("cell0_0") != null; y++)
+        bool board = GameObject.Find("cell0_0") != null;
+        for (int y = 0; board && y < 9; y++)
             sb.AppendLine(string.Join(" ", Enumerable.Range(0, 9).Select(x =>
                 (GameObject.Find($"cell{x}_{y}").GetComponent<Image>().sprite?.name ?? ".").PadRight(3))));
         foreach (var t in Object.FindObjectsOfType<Text>()) sb.AppendLine($"{t.name}: {t.text}");

@@ -20,10 +20,14 @@ public class ElementsMenu : MonoBehaviour
     {
         return st.bPlayerMode ? i : i + 1;
     }
+    private HashSet<int> Edited()
+    {
+        return st.bPlayerMode ? st.hElementGathered : st.now.active;
+    }
     void OnEnable()
     {
         st = Storage.getInst();
-        var set = st.bPlayerMode ? st.hElementGathered : st.now.active;
+        var set = Edited();
         for (int i = 0; i < toggles.Length; i++)
             toggles[i].SetIsOnWithoutNotify(set != null && set.Contains(Key(i)));
     }
@@ -31,7 +35,7 @@ public class ElementsMenu : MonoBehaviour
     {
         // A record with no set of its own starts from an empty one.
         if (!st.bPlayerMode && st.now.active == null) st.now.active = new HashSet<int>();
-        var set = st.bPlayerMode ? st.hElementGathered : st.now.active;
+        var set = Edited();
         if (on) set.Add(Key(i));
         else set.Remove(Key(i));
     }
