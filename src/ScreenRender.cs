@@ -84,7 +84,6 @@ public class ScreenRender : MonoBehaviour
         PosButton(GameObject.Find("bElements"), crt);
         PosButton(GameObject.Find("bMenu"), crt);
         PosButton(GameObject.Find("dScreenShot"), crt);
-        PosButton(GameObject.Find("dScreenShot"), crt);
         PosButton(bArtifact, crt);
         PosButtonDown(tMessages, crt);
         // Unity calls OnEnable before Start, when field is still null and it returns early. It is
@@ -275,10 +274,10 @@ public class ScreenRender : MonoBehaviour
         }
         if (!ok)
         {
-            guiMessage = "Элементы расставлены неправильно. Проверьте не повторяются ли элементы в строке, столбце или блоке\n";
+            guiMessage += "Элементы расставлены неправильно. Проверьте не повторяются ли элементы в строке, столбце или блоке\n";
             return;
         }
-        guiMessage = "Элементы расставлены правильно.\n";
+        guiMessage += "Элементы расставлены правильно.\n";
         var hs = possi.getActive();
         var usedHE = stor.now.active;
 
@@ -327,6 +326,8 @@ public class ScreenRender : MonoBehaviour
         stat = new GeneratorStatistic();
         GeneratorThread = new Thread(TOnGenerate);
         LGeneratedSchemes = new List<Scheme>();
+        // The new list is stepped through from the original board again.
+        NSchemeNow = -1;
         // The board at the moment of the press is kept, both for OnOrig and as the generator
         // input.
         BasicScheme = field.GetScheme();

@@ -86,6 +86,15 @@ public class MasterTests : SceneTest
         Assert.Equal("Solved", GameObject.Find("iSchemeName").GetComponent<InputField>().text);
         Assert.Equal(3, Storage.getInst().now.level);
         Assert.Equal(2, Storage.getInst().now.correct.cells[0]);
+
+        // A new search is stepped through from its own original board, not from the last index.
+        int Found() => int.Parse(Label("tMessages").Split(':', ' ')[1]);
+        Do("press bMenu", "press bNewScheme", "press Gen");
+        while (Found() < 2) Do("frames 1");
+        Do("press bNext", "press bNext", "press Gen", "press bMenu", "press bNewScheme", "press Gen");
+        while (Found() < 2) Do("frames 1");
+        Do("press bSetPlayer", "press Gen");
+        Assert.All(Storage.getInst().now.player.cells, c => Assert.Equal(0, c));
     }
 
     [Fact]
