@@ -141,10 +141,10 @@ public class Field : FieldBase
                 /*PlayerRepl[artid] set to next elemen relative to artefact*/
                 if (PlayerRepl.ContainsKey(artid))
                 {
-                    var why = PlayerRepl[artid];
+                    var usedelid = PlayerRepl[artid];
                     // PlayerRepl values are 1-based ids, and elements.get takes a 0-based index:
                     // id 3 gives get(2).
-                    el = elements.get(why - 1);
+                    el = elements.get(usedelid - 1);
                 }
                 else
                 {
