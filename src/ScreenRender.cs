@@ -105,61 +105,60 @@ public class ScreenRender : MonoBehaviour
     void OnEnable()
     {
         if (field == null) return;
-        var st = stor;
-        if (st.bPlayerMode)
+        if (stor.bPlayerMode)
         {
             // Objects tagged Master are only deactivated here. Nothing in this class turns them
             // back on.
             var lmaters = GameObject.FindGameObjectsWithTag("Master");
-            foreach (var moa in lmaters)
+            foreach (var master in lmaters)
             {
-                moa.SetActive(false);
+                master.SetActive(false);
             }
         }
-        if (st.now != null)
+        if (stor.now != null)
         {
             /*now scheme loaded*/
-            if (st.now.player != null)
+            if (stor.now.player != null)
             {
                 /*if has saved scheme*/
-                var scheme = st.now.player;
+                var scheme = stor.now.player;
                 ElementsPool ep = ElementsPool.getInstance();
 
-                if (st.bPlayerMode)
+                if (stor.bPlayerMode)
                 {
                     /*in player mode only gathered elements are active*/
                     var gath = new HashSet<int>();
                     // Gathered indices are 0-based, while setActive takes 1-based element ids, so
                     // index 0 becomes id 1.
-                    foreach (var g in st.hElementGathered)
+                    foreach (var g in stor.hElementGathered)
                         gath.Add(g + 1);
                     ep.setActive(gath);
                 }
                 else
                 {
-                    ep.setActive(st.now.active);
+                    ep.setActive(stor.now.active);
                     // In master mode the saved player scheme has elements outside the active set
                     // zeroed.
                     scheme.ZerofyDisabled();
                 }
-                if (st.now.type.IsArtifact())
+                if (stor.now.type.IsArtifact())
                 {
                     /*cast for check inherit from scheme*/
-                    field.SetArtScheme(st.now.player as ArtifactScheme);
+                    field.SetArtScheme(stor.now.player as ArtifactScheme);
                 }
                 else
                 {
                     field.SetSchme(scheme);
-                    if (st.bPlayerMode)
+                    if (stor.bPlayerMode)
                     {
                         field.Lock();
                     }
                 }
                 field.bReplaceMode = false;
                 /*put scheme name in inputField*/
-                iSchName.GetComponent<InputField>().text = st.now.name;
+                iSchName.GetComponent<InputField>().text = stor.now.name;
                 /*select saved difficalt level*/
-                dLevel.GetComponent<Dropdown>().value = st.now.level - 1;
+                dLevel.GetComponent<Dropdown>().value = stor.now.level - 1;
             }
             else
             {
@@ -168,11 +167,11 @@ public class ScreenRender : MonoBehaviour
                 dLevel.GetComponent<Dropdown>().value = 0;
                 field.ClearScheme();
                 // A record without a player scheme starts in replace mode if it is an artifact.
-                field.bReplaceMode = st.now.type.IsArtifact();
+                field.bReplaceMode = stor.now.type.IsArtifact();
             }
-            if (!st.bPlayerMode)
+            if (!stor.bPlayerMode)
             {
-                bArtifact.SetActive(st.now.type.IsArtifact());
+                bArtifact.SetActive(stor.now.type.IsArtifact());
                 // OnbArtifact inverts bReplaceMode, so the value set above ends up flipped for 'A'
                 // records.
                 OnbArtifact();
