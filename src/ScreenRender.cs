@@ -370,7 +370,7 @@ public class ScreenRender : MonoBehaviour
         {
             // Artifact records keep the whole ArtifactScheme, replacements included, in the player
             // slot.
-            sc.now.player = field.GetArtScheme() as Scheme;
+            sc.now.player = field.GetArtScheme();
             return;
         }
         if (LGeneratedSchemes == null || LGeneratedSchemes.Count == 0) return;
