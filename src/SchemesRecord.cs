@@ -75,7 +75,7 @@ public partial class Storage : MonoBehaviour
         // Two hex digits make one byte: "0AFF" gives {0x0A, 0xFF}. An odd length throws.
         if (hexString.Length % 2 != 0)
         {
-            throw new UnityException(string.Format("The binary key cannot have an odd number of digits: {0}", hexString)); ;
+            throw new UnityException(string.Format("The binary key cannot have an odd number of digits: {0}", hexString));
         }
         byte[] HexAsBytes = new byte[hexString.Length / 2];
         for (int index = 0; index < HexAsBytes.Length; index++)
@@ -154,9 +154,9 @@ public partial class Storage : MonoBehaviour
     public void Save()
     {
         var sb = new StringBuilder();
-        foreach (var kv in records.Values)
+        foreach (var rec in records.Values)
         {
-            kv.WriteDown(sb);
+            rec.WriteDown(sb);
         }
         var text = sb.ToString();
         // The plain text is written first. The same UTF-8 text is then encrypted and written to
