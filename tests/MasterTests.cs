@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -59,11 +60,16 @@ public class MasterTests : SceneTest
 
         Open("puzzle");
         Do("press Gen");
-        for (int i = 0; i < 500 && Label("Gen") != "Done"; i++)
+        // Frames run until the generator thread gets there, for at most 5 seconds.
+        void WaitUntil(Func<bool> done)
         {
-            Thread.Sleep(10);
-            Do("frames 1");
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Thread.Sleep(10);
+                Do("frames 1");
+            }
         }
+        WaitUntil(() => Label("Gen") == "Done");
         Assert.StartsWith("Найдено:2 ", Label("tMessages"));
         Assert.EndsWith("Номер схемы -1", Label("tMessages"));
         Do("press bNext", "press bSetPlayer", "press bNext", "press bSetCorrect");
@@ -90,9 +96,9 @@ public class MasterTests : SceneTest
         // A new search is stepped through from its own original board, not from the last index.
         int Found() => int.Parse(Label("tMessages").Split(':', ' ')[1]);
         Do("press bMenu", "press bNewScheme", "press Gen");
-        while (Found() < 2) Do("frames 1");
+        WaitUntil(() => Found() >= 2);
         Do("press bNext", "press bNext", "press Gen", "press bMenu", "press bNewScheme", "press Gen");
-        while (Found() < 2) Do("frames 1");
+        WaitUntil(() => Found() >= 2);
         Do("press bSetPlayer", "press Gen");
         Assert.All(Storage.getInst().now.player.cells, c => Assert.Equal(0, c));
     }
